@@ -55,6 +55,18 @@ INSERT INTO AllInPayTerminalInfo VALUES ('10000001','C001','M01',1),('10000002',
     public BarItem Button(string caption) => ((Bar)typeof(FormBill).GetField("barNavigation", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form))
         .Items.OfType<BarItem>().First(i => i.Caption.StartsWith(caption));
 
+    /// <summary>Types text into the cell as a user would and leaves the editor; false when the editor refuses it.</summary>
+    public bool Type(int column, int row, string text) {
+        Grid.CurrentCell = Grid[column, row];
+        if (!Grid.BeginEdit(true)) return false;
+        Grid.EditingControl.Text = text;
+        return Grid.EndEdit();
+    }
+
+    public void Key(Keys key, Control control = null) => typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control ?? Grid, new object[] { new KeyEventArgs(key) });
+
+    public string Cell(int column, int row) => Grid[column, row].Value.ToString();
+
     /// <summary>Runs the action; each modal window it opens goes to answer, a message box is recorded and answered with its first button.</summary>
     public void Modal(Action action, Action<Form> answer = null) {
         var timer = new Timer() { Interval = 50 };

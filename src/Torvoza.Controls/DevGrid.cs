@@ -6,16 +6,13 @@ namespace Torvoza.Controls {
     public class DevGridControl : GridControl { }
 
     /// <summary>
-    /// 表格视图：可编辑时 AllowAddRow 允许在末尾新增行，AllowDeleteRow 允许按 Delete 键删除焦点行
+    /// 表格视图：可编辑时 AllowAddRow 允许在末行按向下键新增行，AllowDeleteRow 允许按 Delete 键删除焦点行
     /// </summary>
     public class DevGridView : GridView {
         public delegate bool OnBeforeDeleteRowEventHander(int rowHandle);
         public event OnBeforeDeleteRowEventHander BeforeDeleteRow;
 
-        public bool AllowAddRow {
-            get { return GridControl.AllowUserToAddRows; }
-            set { GridControl.AllowUserToAddRows = value; }
-        }
+        public bool AllowAddRow { get; set; }
         public bool AllowDeleteRow { get; set; }
         public bool AllowSetEditColumnColor { get; set; }
         public bool DisplayZeros { get; set; }
@@ -27,12 +24,16 @@ namespace Torvoza.Controls {
         }
 
         private void Grid_KeyDown(object sender, KeyEventArgs e) {
+            if (e.KeyCode == Keys.Down && AllowAddRow && OptionsBehavior.Editable && GridControl.CurrentRow?.Index == RowCount - 1) {
+                e.Handled = true;
+                AddNewRow();
+            }
             if (e.KeyCode != Keys.Delete || !AllowDeleteRow || !OptionsBehavior.Editable || GetFocusedDataRow() == null) return;
             e.Handled = true;
             int rowHandle = GridControl.CurrentRow.Index;
             if (BeforeDeleteRow != null && !BeforeDeleteRow(rowHandle)) return;
             if (ShowDeleteMessage && MessageBox.Show("确定要删除当前行吗？", "", MessageBoxButtons.YesNo) != DialogResult.Yes) return;
-            GridControl.Rows.RemoveAt(rowHandle);
+            GetFocusedDataRow().Delete();
         }
     }
 }

@@ -95,6 +95,10 @@ namespace DevExpress.XtraGrid {
             set { mainView = value; ((Views.Grid.GridView)value).GridControl = this; }
         }
         public List<BaseView> ViewCollection { get; } = new List<BaseView>();
+        protected override bool SetCurrentCellAddressCore(int columnIndex, int rowIndex, bool setAnchorCellAddress, bool validateCurrentCell, bool throughMouseClick) {
+            if (CurrentCell != null && rowIndex != CurrentCell.RowIndex && !((Views.Grid.GridView)mainView).CanLeaveRow()) return false;
+            return base.SetCurrentCellAddressCore(columnIndex, rowIndex, setAnchorCellAddress, validateCurrentCell, throughMouseClick);
+        }
     }
 }
 
@@ -151,6 +155,7 @@ namespace DevExpress.XtraGrid.Views.Grid {
         int focusedRow = -1;
         DataGridViewColumn focusedColumn;
         object validatedValue;
+        bool rowModified;
         public ViewOptions OptionsView { get; } = new ViewOptions();
         public BehaviorOptions OptionsBehavior { get; } = new BehaviorOptions();
         public event FocusedRowChangedEventHandler FocusedRowChanged;
@@ -169,22 +174,16 @@ namespace DevExpress.XtraGrid.Views.Grid {
         }
 
         protected virtual void Attach(GridControl grid) {
+            grid.AllowUserToAddRows = false;
             grid.AllowUserToDeleteRows = false;
             grid.CurrentCellChanged += Grid_CurrentCellChanged;
             grid.CellBeginEdit += (s, e) => e.Cancel = !CanEdit(Wrap(grid.Columns[e.ColumnIndex]));
             grid.CellValidating += Grid_CellValidating;
-            grid.CellValidated += (s, e) => {
+            grid.CellEndEdit += (s, e) => {
                 if (validatedValue != null) grid[e.ColumnIndex, e.RowIndex].Value = validatedValue;
                 validatedValue = null;
             };
-            grid.RowValidating += (s, e) => {
-                DataRowView drv = grid.Rows[e.RowIndex].DataBoundItem as DataRowView;
-                if (drv == null || !(drv.IsEdit || drv.IsNew)) return;
-                ValidateRowEventArgs args = new ValidateRowEventArgs();
-                ValidateRow?.Invoke(this, args);
-                e.Cancel = !args.Valid;
-            };
-            grid.DefaultValuesNeeded += (s, e) => InitNewRow?.Invoke(this, new InitNewRowEventArgs(e.Row.Index));
+            grid.CellValueChanged += (s, e) => rowModified |= e.RowIndex == focusedRow;
             grid.CellDoubleClick += (s, e) => {
                 GridColumn col = e.ColumnIndex < 0 || e.RowIndex < 0 ? null : Wrap(grid.Columns[e.ColumnIndex]);
                 if (col != null && CanEdit(col)) (col.ColumnEdit as RepositoryItemButtonEdit)?.PerformClick();
@@ -201,6 +200,7 @@ namespace DevExpress.XtraGrid.Views.Grid {
             DataGridViewColumn column = cell?.OwningColumn;
             if (row != focusedRow) {
                 focusedRow = row;
+                rowModified = false;
                 FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs());
             }
             if (column != focusedColumn) {
@@ -209,9 +209,13 @@ namespace DevExpress.XtraGrid.Views.Grid {
             }
             RepositoryItemComboBox combo = column == null ? null : Wrap(column).ColumnEdit as RepositoryItemComboBox;
             if (combo != null && grid.CurrentCell == cell) {
-                DataGridViewComboBoxCell comboCell = new DataGridViewComboBoxCell();
+                DataGridViewComboBoxCell comboCell = cell as DataGridViewComboBoxCell;
+                if (comboCell == null) {
+                    grid.Rows[row].Cells[column.Index] = comboCell = new DataGridViewComboBoxCell();
+                    grid.CurrentCell = comboCell;
+                }
+                comboCell.Items.Clear();
                 comboCell.Items.AddRange(combo.Items.ToArray());
-                grid.Rows[row].Cells[column.Index] = comboCell;
             }
         }
 
@@ -224,6 +228,18 @@ namespace DevExpress.XtraGrid.Views.Grid {
             validatedValue = args.Valid ? args.Value : null;
         }
 
+        /// <summary>
+        /// 离开已修改的行前，先验证编辑器，再引发 ValidateRow；无效则留在该行
+        /// </summary>
+        internal bool CanLeaveRow() {
+            if (!ValidateEditor()) return false;
+            if (!rowModified) return true;
+            ValidateRowEventArgs args = new ValidateRowEventArgs();
+            ValidateRow?.Invoke(this, args);
+            rowModified = !args.Valid;
+            return args.Valid;
+        }
+
         public GridColumnCollection Columns => new GridColumnCollection(grid.Columns.Cast<DataGridViewColumn>().Select(Wrap));
         public GridColumn FocusedColumn {
             get => grid.CurrentCell == null ? null : Wrap(grid.CurrentCell.OwningColumn);
@@ -233,7 +249,7 @@ namespace DevExpress.XtraGrid.Views.Grid {
             get => grid.SelectionMode == DataGridViewSelectionMode.FullRowSelect ? DrawFocusRectStyle.RowFocus : DrawFocusRectStyle.CellFocus;
             set => grid.SelectionMode = value == DrawFocusRectStyle.RowFocus ? DataGridViewSelectionMode.FullRowSelect : DataGridViewSelectionMode.CellSelect;
         }
-        public int RowCount => grid.Rows.Count - (grid.NewRowIndex >= 0 ? 1 : 0);
+        public int RowCount => grid.Rows.Count;
         public bool HasColumnErrors => grid.CurrentRow != null && grid.CurrentRow.Cells.Cast<DataGridViewCell>().Any(c => c.ErrorText != "");
 
         public bool ValidateEditor() => !grid.IsCurrentCellInEditMode || grid.EndEdit();
@@ -243,8 +259,16 @@ namespace DevExpress.XtraGrid.Views.Grid {
             grid.BindingContext[grid.DataSource].EndCurrentEdit();
         }
         public void BestFitColumns() => grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
+        /// <summary>
+        /// 先验证当前行，再在绑定的 DataTable 末尾新增一行并聚焦
+        /// </summary>
         public void AddNewRow() {
-            grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells[0];
+            if (grid.CurrentCell != null && !CanLeaveRow()) return;
+            DataTable dt = (DataTable)grid.DataSource;
+            dt.Rows.Add(dt.NewRow());
+            int rowHandle = grid.Rows.Count - 1;
+            grid.CurrentCell = grid.Rows[rowHandle].Cells[grid.CurrentCell?.ColumnIndex ?? 0];
+            InitNewRow?.Invoke(this, new InitNewRowEventArgs(rowHandle));
         }
         public DataRow GetFocusedDataRow() => (grid.CurrentRow?.DataBoundItem as DataRowView)?.Row;
         public object GetFocusedRowCellValue(string fieldName) => grid.CurrentRow?.Cells[fieldName].Value;
