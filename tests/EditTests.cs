@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -38,7 +37,7 @@ public class EditTests {
             ui.Button("编辑").PerformClick();
             ui.Grid.CurrentCell = ui.Grid[0, 1];
             int shown = 0;
-            ui.Modal(() => DoubleClick(ui.Grid, 0, 1), dialog => {
+            ui.Modal(() => ui.Key(Keys.F4), dialog => {
                 var filter = dialog.Controls.OfType<FlowLayoutPanel>().SelectMany(p => p.Controls.OfType<TextBox>()).First();
                 filter.Text = "2";
                 var list = dialog.Controls.OfType<DataGridView>().First();
@@ -51,9 +50,6 @@ public class EditTests {
             Assert.Equal("二店", ui.Cell(1, 1));
         }
     }
-
-    static void DoubleClick(DataGridView grid, int column, int row) =>
-        typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new DataGridViewCellEventArgs(column, row) });
 
     [Fact]
     public void Typed_channel_takes_the_list_spelling_and_abbrev() {

@@ -16,11 +16,13 @@ using Xunit;
 
 /// <summary>Opens the form as the example host does, on a database made from the shipped schema, and acts as a user.</summary>
 public class Ui : IDisposable {
+    public const string PayServiceUrl = "http://127.0.0.1:18090/PayService/";
     public const string Seed = @"
 INSERT INTO Customer VALUES ('C001','一店','第一门店','上海路1号'),('C002','二店','第二门店',''),('C003','三店','第三门店','北京路3号');
 INSERT INTO UserCustomer VALUES ('U001','C001'),('U001','C002'),('U002','C003');
 INSERT INTO CustomerMachine VALUES ('C001','M01'),('C001','M02');
 INSERT INTO CustomerAllInPayPartner VALUES ('C001','56058104','00000051','PRI','PUB');
+INSERT INTO SysOption VALUES ('AllInPayApiUrl','" + PayServiceUrl + @"');
 INSERT INTO AllInPayTerminalInfo VALUES ('10000001','C001','M01',1),('10000002','C001','',0),('20000001','C002','',0),('30000001','C003','M9',0);";
     public AllInPayTerminalManagerForm Form;
     public readonly List<string> Messages = new List<string>();

@@ -24,7 +24,7 @@ namespace Torvoza.Controls {
         }
 
         private void Grid_KeyDown(object sender, KeyEventArgs e) {
-            if (e.KeyCode == Keys.Down && AllowAddRow && OptionsBehavior.Editable && GridControl.CurrentRow?.Index == RowCount - 1) {
+            if (e.KeyCode == Keys.Down && AllowAddRow && OptionsBehavior.Editable && !GridControl.IsCurrentCellInEditMode && GridControl.CurrentRow?.Index == RowCount - 1) {
                 e.Handled = true;
                 AddNewRow();
             }

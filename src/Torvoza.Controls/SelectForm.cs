@@ -34,6 +34,7 @@ namespace Torvoza.Controls {
             Controls.Add(dgList);
             Controls.Add(top);
             Controls.Add(bottom);
+            AcceptButton = btnOK;
             CancelButton = btnCancel;
             StartPosition = FormStartPosition.CenterParent;
             btnOK.Click += (s, e) => Choose();
@@ -52,7 +53,9 @@ namespace Torvoza.Controls {
 
         protected override void OnLoad(System.EventArgs e) {
             base.OnLoad(e);
+            Text = "选择" + FilterTagID;
             Controls.Find("lblFilter", true)[0].Text = FilterTagID;
+            ActiveControl = txtFilter;
             _View = new DataView(FilterTable);
             dgList.DataSource = _View;
             foreach (DataGridViewColumn col in dgList.Columns) {

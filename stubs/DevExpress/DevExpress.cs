@@ -147,7 +147,7 @@ namespace DevExpress.XtraGrid.Views.Grid {
     }
 
     /// <summary>
-    /// 行句柄即 DataGridView 的行号。RepositoryItemButtonEdit 列：双击单元格即按其按钮；
+    /// 行句柄即 DataGridView 的行号。RepositoryItemButtonEdit 列：F4 即按其按钮；
     /// RepositoryItemComboBox 列：进入单元格时换成下拉单元格。
     /// </summary>
     public class GridView : BaseView {
@@ -184,9 +184,10 @@ namespace DevExpress.XtraGrid.Views.Grid {
                 validatedValue = null;
             };
             grid.CellValueChanged += (s, e) => rowModified |= e.RowIndex == focusedRow;
-            grid.CellDoubleClick += (s, e) => {
-                GridColumn col = e.ColumnIndex < 0 || e.RowIndex < 0 ? null : Wrap(grid.Columns[e.ColumnIndex]);
-                if (col != null && CanEdit(col)) (col.ColumnEdit as RepositoryItemButtonEdit)?.PerformClick();
+            grid.KeyDown += ButtonEdit_KeyDown;
+            grid.EditingControlShowing += (s, e) => {
+                e.Control.KeyDown -= ButtonEdit_KeyDown;
+                e.Control.KeyDown += ButtonEdit_KeyDown;
             };
             grid.DataError += (s, e) => e.ThrowException = false;
         }
@@ -211,12 +212,23 @@ namespace DevExpress.XtraGrid.Views.Grid {
             if (combo != null && grid.CurrentCell == cell) {
                 DataGridViewComboBoxCell comboCell = cell as DataGridViewComboBoxCell;
                 if (comboCell == null) {
-                    grid.Rows[row].Cells[column.Index] = comboCell = new DataGridViewComboBoxCell();
+                    grid.Rows[row].Cells.RemoveAt(column.Index);
+                    grid.Rows[row].Cells.Insert(column.Index, comboCell = new DataGridViewComboBoxCell());
                     grid.CurrentCell = comboCell;
                 }
                 comboCell.Items.Clear();
                 comboCell.Items.AddRange(combo.Items.ToArray());
             }
+        }
+
+        // F4 即按 RepositoryItemButtonEdit 的按钮，先放弃单元格中的输入
+        private void ButtonEdit_KeyDown(object sender, KeyEventArgs e) {
+            RepositoryItemButtonEdit button = FocusedColumn?.ColumnEdit as RepositoryItemButtonEdit;
+            if (e.KeyCode != Keys.F4 || button == null || !CanEdit(FocusedColumn)) return;
+            e.Handled = true;
+            grid.CancelEdit();
+            grid.EndEdit();
+            button.PerformClick();
         }
 
         private void Grid_CellValidating(object sender, DataGridViewCellValidatingEventArgs e) {
