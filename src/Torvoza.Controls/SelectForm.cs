@@ -15,6 +15,7 @@ namespace Torvoza.Controls {
         public string[] FieldCaptionList { get; set; }
         public DataRow DataRowReturn { get; private set; }
 
+        readonly Label lblFilter = new Label() { AutoSize = true };
         readonly TextBox txtFilter = new TextBox() { Width = 200 };
         readonly DataGridView dgList = new DataGridView() {
             Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false,
@@ -27,7 +28,7 @@ namespace Torvoza.Controls {
             Button btnCancel = new Button() { Text = "取消", DialogResult = DialogResult.Cancel };
             FlowLayoutPanel top = new FlowLayoutPanel() { Dock = DockStyle.Top, Height = 30 };
             FlowLayoutPanel bottom = new FlowLayoutPanel() { Dock = DockStyle.Bottom, Height = 32, FlowDirection = FlowDirection.RightToLeft };
-            top.Controls.Add(new Label() { Name = "lblFilter", AutoSize = true });
+            top.Controls.Add(lblFilter);
             top.Controls.Add(txtFilter);
             bottom.Controls.Add(btnCancel);
             bottom.Controls.Add(btnOK);
@@ -54,7 +55,7 @@ namespace Torvoza.Controls {
         protected override void OnLoad(System.EventArgs e) {
             base.OnLoad(e);
             Text = "选择" + FilterTagID;
-            Controls.Find("lblFilter", true)[0].Text = FilterTagID;
+            lblFilter.Text = FilterTagID;
             ActiveControl = txtFilter;
             _View = new DataView(FilterTable);
             dgList.DataSource = _View;

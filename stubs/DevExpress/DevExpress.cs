@@ -178,6 +178,13 @@ namespace DevExpress.XtraGrid.Views.Grid {
             grid.AllowUserToDeleteRows = false;
             grid.CurrentCellChanged += Grid_CurrentCellChanged;
             grid.CellBeginEdit += (s, e) => e.Cancel = !CanEdit(Wrap(grid.Columns[e.ColumnIndex]));
+            // 复选框单元格不经 CellBeginEdit：点击或按键前按是否可编辑设置只读
+            grid.CellMouseDown += (s, e) => {
+                if (e.RowIndex >= 0 && e.ColumnIndex >= 0) grid[e.ColumnIndex, e.RowIndex].ReadOnly = !CanEdit(Wrap(grid.Columns[e.ColumnIndex]));
+            };
+            grid.KeyDown += (s, e) => {
+                if (grid.CurrentCell != null) grid.CurrentCell.ReadOnly = !CanEdit(FocusedColumn);
+            };
             grid.CellValidating += Grid_CellValidating;
             grid.CellEndEdit += (s, e) => {
                 if (validatedValue != null) grid[e.ColumnIndex, e.RowIndex].Value = validatedValue;
