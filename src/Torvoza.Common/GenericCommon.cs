@@ -14,8 +14,9 @@ namespace Torvoza.Common {
         /// </summary>
         public static void InitRepositoryItemComboBox(RepositoryItemComboBox item, DataTable table, string displayField) {
             item.Items.Clear();
+            string field = string.IsNullOrEmpty(displayField) ? table.Columns[0].ColumnName : displayField;
             foreach (DataRow dr in table.Rows) {
-                item.Items.Add(ConvertService.ConvertToString(dr[string.IsNullOrEmpty(displayField) ? table.Columns[0].ColumnName : displayField]));
+                item.Items.Add(ConvertService.ConvertToString(dr[field]));
             }
         }
     }
