@@ -299,6 +299,8 @@ namespace Torvoza.Eip {
             string[] fields = { "TermNo" };
             if (dtChanges !=null && dtChanges.Rows.Count != dtChanges.DefaultView.ToTable(true, fields).Rows.Count) {
                 gvTerminal.AllowAddRow = false;
+                e.Valid = false;
+                gvTerminal.SetColumnError(gvTerminal.FocusedColumn, LanguageManager.GetLanguage("", "", "终端号不能重复！"));
             } else {
                 gvTerminal.AllowAddRow = true;
                 DataView dv = new DataView(_DsMain.Tables[0]);
