@@ -129,7 +129,7 @@ namespace Torvoza.Eip {
             _BarManager.GetBarItem(ToolbarItems.Save).ItemClick += new ItemClickEventHandler(ToolbarSave_Click);
             _BarManager.GetBarItem(ToolbarItems.Cancel).ItemClick += new ItemClickEventHandler(ToolbarCancel_Click);
             _BarManager.GetBarItem(ToolbarItems.Seperator).Caption = "启用";
-            _BarManager.GetBarItem(ToolbarItems.Seperator).Glyph = this.imageList1.Images[22];
+            _BarManager.GetBarItem(ToolbarItems.Seperator).Glyph = this.imageList1.Images["CheckBox"];
             _BarManager.GetBarItem(ToolbarItems.Seperator).ItemClick += ToolbarEnable_Click;
             _BarManager.GetBarItem(ToolbarItems.Disabled).Caption = "注销";
             _BarManager.GetBarItem(ToolbarItems.Disabled).ItemClick += ToolbarDisable_Click;
